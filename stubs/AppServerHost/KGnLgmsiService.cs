@@ -43,8 +43,9 @@ namespace AppServerHost
 
         public int ProgramLogin(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
-            Console.WriteLine("ProgramLogin(" + Texto(pDataIN[0]) + ")");
-            if (string.IsNullOrWhiteSpace(Texto(pDataIN[0])) || string.IsNullOrWhiteSpace(Texto(pDataIN[1])))
+            string lStUsuario = Texto(pDataIN[0]);
+            Console.WriteLine("ProgramLogin(" + lStUsuario + ")");
+            if (string.IsNullOrWhiteSpace(lStUsuario) || string.IsNullOrWhiteSpace(Texto(pDataIN[1])))
             {
                 pDataOUT = new object[0];
                 pStError = "Usuario o clave en blanco";
