@@ -569,8 +569,12 @@ namespace AppServerBridge
             g_valueA = valueA;
             g_valueB = valueB;
             KactusDiscovery.ServiceWrapper<IAppServerWcf> client = new KactusDiscovery.ServiceWrapper<IAppServerWcf>(valueA, valueB);
-            // This replaces the current channel. Calls made before the next ProgramLogin run
-            // without a server session.
+            // This replaces the current channel, which is aborted to release it and its session.
+            // Calls made before the next ProgramLogin run without a server session.
+            if (com != null)
+            {
+                ((System.ServiceModel.IClientChannel)com).Abort();
+            }
             com = client.Channel;
         }
 

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
 using AppServerBridge;
@@ -208,8 +209,10 @@ namespace AppServerBridge.Tests
             int lRecsOut;
             object lParams = 5;
             object lOwner = "o";
+            IClientChannel lCanalAnterior = (IClientChannel)typeof(AppServerClient).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(lCliente);
             ReiniciarServidor();
             Assert.Equal("AS_GetRecords(prov; 1; 0; ; 5; o)", lCliente.AS_GetRecords("prov", 1, out lRecsOut, 0, "", ref lParams, ref lOwner));
+            Assert.Equal(CommunicationState.Closed, lCanalAnterior.State);
             ReiniciarServidor();
             object lDataOut;
             string lStError;
