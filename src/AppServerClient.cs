@@ -11,7 +11,7 @@ namespace AppServerBridge
     [ComVisible(true), Guid("342A1EE0-06D1-4D75-A28E-BFF637899FB5")]
     public interface IAppServerClient
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string pStServer, string pStService);
         int ProgramLogin(Object p_data_in, out Object p_data_out, out String p_txtError);
         int Generic(Object pDataIN, out Object pDataOUT);
         DateTime BuscarFechaServidor();
@@ -34,8 +34,8 @@ namespace AppServerBridge
         private Object g_data_in;
         private Object g_data_out;
         private String g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_server;
+        private string g_service;
 
         public AppServerClient()
         {
@@ -340,7 +340,7 @@ namespace AppServerBridge
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_server, g_service);
             // If this inner login hits a communication error or timeout, ProgramLogin returns 0
             // instead of throwing. In that case the caller's retry still runs on the new channel.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
@@ -564,11 +564,11 @@ namespace AppServerBridge
         /// wrapper, which creates the channel. This must be called before any other member, because
         /// every call goes through com.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string pStServer, string pStService)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
-            KactusDiscovery.ServiceWrapper<IAppServerWcf> client = new KactusDiscovery.ServiceWrapper<IAppServerWcf>(valueA, valueB);
+            g_server = pStServer;
+            g_service = pStService;
+            KactusDiscovery.ServiceWrapper<IAppServerWcf> client = new KactusDiscovery.ServiceWrapper<IAppServerWcf>(pStServer, pStService);
             // This replaces the current channel, which is aborted to release it and its session.
             // Calls made before the next ProgramLogin run without a server session.
             if (com != null)
