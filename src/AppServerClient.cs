@@ -62,7 +62,7 @@ namespace AppServerBridge
             {
                 throw new COMException(ex.Message);
             }
-            catch (System.ServiceModel.CommunicationException eCommunication)
+            catch (System.ServiceModel.CommunicationException)
             {
                 // Retries exactly once after re-login. An exception from the retry is thrown
                 // inside this catch block, so the later catch clauses do not see it. It reaches
@@ -79,7 +79,7 @@ namespace AppServerBridge
                     return loData;
                 }
             }
-            catch (System.TimeoutException eTime)
+            catch (System.TimeoutException)
             {
                 InicializaServer();
                 Object loData;
@@ -137,7 +137,7 @@ namespace AppServerBridge
             {
                 throw new COMException(ex.Message);
             }
-            catch (System.ServiceModel.CommunicationException eCommunication)
+            catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
                 Object loData;
@@ -145,7 +145,7 @@ namespace AppServerBridge
                 Params = "";
                 return loData;
             }
-            catch (System.TimeoutException eTime)
+            catch (System.TimeoutException)
             {
                 InicializaServer();
                 Object loData;
@@ -544,7 +544,7 @@ namespace AppServerBridge
                 pDataOUT = larrDataSalida;
                 return li_retorno;
             }
-            catch (System.TimeoutException eTime)
+            catch (System.TimeoutException)
             {
                 InicializaServer();
                 object[] larrDataEntrada = (object[])pDataIN;
